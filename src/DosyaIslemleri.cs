@@ -1,0 +1,170 @@
+using System;
+using System.IO;
+using MelveTra._00.Annotations;
+
+namespace MelveTra._00
+{
+    public static class DosyaIslemleri
+    {
+        /// <summary>
+        /// Belirli byte kadar data okumak için kullanılır.
+        /// </summary>
+        public static byte[] ByteOku(string path, long offset, int uzunluk)
+        {
+            byte[] bytes;
+            var stream = new FileStream(path, FileMode.Open, FileAccess.Read);
+            var f = new BinaryReader(stream);
+
+            // An empty file throws ArgumentNullException instead of returning an empty array.
+            if (stream.Length > 0)
+            {
+                if (offset + uzunluk > stream.Length)
+                {
+                    uzunluk = (int)(uzunluk - ((offset + uzunluk) - stream.Length));
+                }
+
+                stream.Seek(offset, SeekOrigin.Begin);
+
+                // Disposing the reader also closes the stream; if the file is empty, the stream
+                // opened above is left open.
+                using (f)
+                {
+                    bytes = f.ReadBytes(uzunluk);
+                    stream.Close();
+                    f.Close();
+                }
+            }
+            else
+            {
+                throw new ArgumentNullException();
+            }
+
+            return bytes;
+        }
+
+        /// <summary>
+        /// Dosya key yukleme işlemi için kullanılır.
+        /// Belirtilen path'in dosya halini byte[] çevirmeye yarar.
+        /// </summary>
+        /// <returns>
+        /// Belirtilen path'in byte[] halini geri döner.
+        /// </returns>
+        public static byte[] ByteOku(string path)
+        {
+            var stream = new FileStream(path, FileMode.Open, FileAccess.Read);
+
+            // The length can never be negative, so this only catches an empty file; the stream is
+            // not closed before the throw.
+            if (stream.Length <= 0)
+            {
+                throw new Exception("Dosya Okuma Başarısız." + "\r\n" + " Okunan Dosya Uzunluğu Negatif Değer Taşıyamaz");
+            }
+
+            byte[] bytes;
+            using (var binaryReader = new BinaryReader(stream))
+            {
+                // The cast limits this to files under 2 GB.
+                bytes = binaryReader.ReadBytes((int)stream.Length);
+                stream.Close();
+                binaryReader.Close();
+            }
+            return bytes;
+        }
+
+        /// <summary>
+        /// sdTemp klasörünü kontrol eder. 
+        /// varsa true, yoksa false
+        /// </summary>
+        public static bool SdTempVarmi()
+        {
+            return Directory.Exists(Environment.GetEnvironmentVariable("TEMP") + @"\sdTemp");
+        }
+
+        public static bool RarIndirilmismi()
+        {
+            return File.Exists(Environment.GetEnvironmentVariable("TEMP") + @"\sdTemp\sd.rar");
+        }
+
+        /// <summary>
+        /// sdTemp klasörünü siler.
+        /// </summary>
+        public static bool SdTempSil()
+        {
+            try
+            {
+                if (!SdTempVarmi())
+                    return true;
+                Directory.Delete(Environment.GetEnvironmentVariable("TEMP") + @"\sdTemp", true);
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// sdTemp klasörü eklemek için kullanılır.
+        /// </summary>
+        public static bool SdTempEkle()
+        {
+            try
+            {
+                if (Directory.Exists(Environment.GetEnvironmentVariable("TEMP") + @"\sdTemp"))
+                    return true;
+                Directory.CreateDirectory(Environment.GetEnvironmentVariable("TEMP") + @"\sdTemp");
+                return true;
+            }
+            catch (Exception)
+            {
+                // Returns true even when creation fails, so the caller cannot see the error.
+                return true;
+            }
+        }
+
+        public static bool LogKaydet([NotNull] string log)
+        {
+            if (log == null)
+                throw new ArgumentNullException("log");
+
+            try
+            {
+                // The LogFiles folder is created, but this overload writes SdLog.log in the
+                // working folder, not inside LogFiles.
+                if (!Directory.Exists("LogFiles"))
+                    Directory.CreateDirectory("LogFiles");
+                if (!File.Exists("SdLog.log"))
+                    File.WriteAllText("SdLog.log", log);
+                else
+                    File.AppendAllText("SdLog.log", log);
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+        public static bool LogKaydet([NotNull] string[] log)
+        {
+            if (log == null)
+                throw new ArgumentNullException("log");
+
+            try
+            {
+                if (!Directory.Exists("LogFiles"))
+                    Directory.CreateDirectory("LogFiles");
+                // This array overload writes inside LogFiles, one line per element.
+                if (!File.Exists(@"LogFiles\SdLog.log"))
+                    File.WriteAllLines(@"LogFiles\SdLog.log", log);
+                else
+                    File.AppendAllLines(@"LogFiles\SdLog.log", log);
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+    }
+}
