@@ -292,6 +292,7 @@ namespace MelveTra._00
 				if (!InternetServerKontrol(Properties.Settings.Default.Similator))
 				{
 					MonitorGoster(FindResource("InternetKontrolEt").ToString());
+					new InternetUyari().ShowDialog();
 					guncellemeBaslat_bt.IsEnabled = true;
 					localGuncellemeBaslat_bt.IsEnabled = true;
 					return;
@@ -697,7 +698,7 @@ namespace MelveTra._00
 
 		private bool InternetServerKontrol(bool similator)
 		{
-			return true;
+			return _ic.InternetKontrol() && _ic.ServiceKontrol();
 		}
 
 		private void Dosya_sil_SP()
@@ -1522,6 +1523,7 @@ namespace MelveTra._00
 
 		private void localGuncellemeBaslat_bt_Click(object sender, RoutedEventArgs e)
 		{
+			Singleton.DosyaVarDegistir(true);
 			guncellemeBaslat_bt_Click(null, null);
 		}
 
