@@ -17,10 +17,7 @@ namespace MelveTra._00.Tests
 
         private static string Src()
         {
-            var d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (!File.Exists(Path.Combine(d.FullName, "src", "MainWindow.xaml")))
-                d = d.Parent;
-            return Path.Combine(d.FullName, "src");
+            return Path.Combine(Ortak.Kok(), "src");
         }
 
         private static string[] Anahtarlar(string kod, string kalip)

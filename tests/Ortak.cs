@@ -9,6 +9,15 @@ namespace MelveTra._00.Tests
 {
     internal static class Ortak
     {
+        /// <summary>The repository's root folder.</summary>
+        public static string Kok()
+        {
+            var d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            while (!File.Exists(Path.Combine(d.FullName, "src", "MainWindow.xaml")))
+                d = d.Parent;
+            return d.FullName;
+        }
+
         /// <summary>TEMP\sdTemp, emptied.</summary>
         public static string BosSdTemp()
         {
@@ -25,5 +34,42 @@ namespace MelveTra._00.Tests
             new Random(tohum).NextBytes(b);
             return b;
         }
+    }
+}
+
+namespace MelveTra._00.Tests
+{
+    internal static class MonoWcf
+    {
+        /// <summary>
+        /// Mono finds the client contract named in the config ("SdService.ISdService") by scanning
+        /// the types of every loaded assembly, and the program's WPF types can't be loaded under
+        /// Mono, so the scan throws. This hands Mono's lookup cache the contract before any client
+        /// is made; on .NET Framework there is no such cache and nothing happens.
+        /// </summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void SozlesmeyiTanit()
+        {
+            var modelAssembly = typeof(System.ServiceModel.ServiceContractAttribute).Assembly;
+            var configUtil = modelAssembly.GetType("System.ServiceModel.Configuration.ConfigUtil");
+            var tip = modelAssembly.GetType("System.ServiceModel.Configuration.NamedConfigType");
+            var onbellek = configUtil == null ? null : configUtil.GetField("cached_named_config_types",
+                System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+            if (onbellek == null || tip == null)
+                return;
+            var kayit = Activator.CreateInstance(tip, true);
+            tip.GetProperty("Name").SetValue(kayit, "SdService.ISdService");
+            tip.GetProperty("Category").SetValue(kayit, 1);
+            tip.GetProperty("Type").SetValue(kayit, typeof(SdService.ISdService));
+            ((System.Collections.IList)onbellek.GetValue(null)).Add(kayit);
+        }
+    }
+}
+
+namespace System.Runtime.CompilerServices
+{
+    [AttributeUsage(AttributeTargets.Method, Inherited = false)]
+    internal sealed class ModuleInitializerAttribute : Attribute
+    {
     }
 }

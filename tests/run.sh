@@ -9,5 +9,9 @@ export TEMP="$scratch/temp"
 mkdir -p "$TEMP"
 export MONO_IOMAP=all
 
+# Lets Mono's SerialPort open the device stand-in's pseudo-terminal (stubs/device/ptyshim.c).
+gcc -shared -fPIC -o "$scratch/libptyshim.so" stubs/device/ptyshim.c -ldl
+
 dotnet build src/updater.csproj
-dotnet test tests/updater.Tests.csproj --logger "console;verbosity=normal"
+dotnet build tests/updater.Tests.csproj
+LD_PRELOAD="$scratch/libptyshim.so" dotnet test tests/updater.Tests.csproj --no-build --logger "console;verbosity=normal"

@@ -1,0 +1,58 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+
+namespace MelveTra._00.Tests
+{
+    /// <summary>
+    /// Starts the device stand-in (stubs/device) on a fresh card folder and points the program's
+    /// serial port at it; stops it again.
+    /// </summary>
+    public sealed class Cihaz : IDisposable
+    {
+        public const uint SeriNo = 305419896;
+        public readonly string Kart;
+        public readonly string Kayit;
+        private readonly Process _surec;
+
+        public Cihaz()
+        {
+            var kok = Path.Combine(Path.GetTempPath(), "cihaz" + Guid.NewGuid().ToString("N"));
+            Kart = Path.Combine(kok, "kart");
+            Kayit = Path.Combine(kok, "cerceveler.log");
+            var link = Path.Combine(kok, "tty");
+            Directory.CreateDirectory(Kart);
+            _surec = Process.Start(new ProcessStartInfo("python3",
+                string.Format("\"{0}\" --card \"{1}\" --serial {2} --link \"{3}\" --log \"{4}\"",
+                    Path.Combine(Ortak.Kok(), "stubs", "device", "device.py"), Kart, SeriNo, link, Kayit))
+            {
+                UseShellExecute = false
+            });
+            for (var i = 0; i < 100 && !File.Exists(link); i++)
+                Thread.Sleep(50);
+            Singleton.SeriPort.Close();
+            Singleton.PortNameDegistir(link);
+            Singleton.BaudRateDegistir(115200);
+            Singleton.SpTimeoutDegistir(300);
+        }
+
+        public string Yol(string kartYolu)
+        {
+            return Path.Combine(Kart, kartYolu.TrimStart('\\').Replace('\\', '/'));
+        }
+
+        public string[] Cerceveler()
+        {
+            return File.Exists(Kayit) ? File.ReadAllLines(Kayit) : new string[0];
+        }
+
+        public void Dispose()
+        {
+            Singleton.SeriPort.Close();
+            if (!_surec.HasExited)
+                _surec.Kill();
+            _surec.WaitForExit();
+        }
+    }
+}
