@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Threading;
 
 namespace MelveTra._00.Tests
 {
@@ -23,14 +22,8 @@ namespace MelveTra._00.Tests
             Kayit = Path.Combine(kok, "cerceveler.log");
             var link = Path.Combine(kok, "tty");
             Directory.CreateDirectory(Kart);
-            _surec = Process.Start(new ProcessStartInfo("python3",
-                string.Format("\"{0}\" --card \"{1}\" --serial {2} --link \"{3}\" --log \"{4}\"",
-                    Path.Combine(Ortak.Kok(), "stubs", "device", "device.py"), Kart, SeriNo, link, Kayit))
-            {
-                UseShellExecute = false
-            });
-            for (var i = 0; i < 100 && !File.Exists(link); i++)
-                Thread.Sleep(50);
+            _surec = Ortak.Baslat(Path.Combine("device", "device.py"), string.Format(
+                "--card \"{0}\" --serial {1} --link \"{2}\" --log \"{3}\"", Kart, SeriNo, link, Kayit));
             Singleton.SeriPort.Close();
             Singleton.PortNameDegistir(link);
             Singleton.BaudRateDegistir(115200);
@@ -50,9 +43,7 @@ namespace MelveTra._00.Tests
         public void Dispose()
         {
             Singleton.SeriPort.Close();
-            if (!_surec.HasExited)
-                _surec.Kill();
-            _surec.WaitForExit();
+            Ortak.Durdur(_surec);
         }
     }
 }

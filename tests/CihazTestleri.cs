@@ -38,7 +38,7 @@ namespace MelveTra._00.Tests
         }
 
         [Fact]
-        public async Task MevcutDosyaListesi_karttaki_dosyalari_doldurur()
+        public async Task MevcutDosyaListesi_karttaki_dosyalari_doldurur_cihaz_yoksa_false()
         {
             using (var cihaz = new Cihaz())
             {
@@ -48,6 +48,9 @@ namespace MelveTra._00.Tests
                 Assert.True(await YardimciMetotlar.MevcutDosyaListesi());
                 Assert.Equal(new[] { @"\a\b.txt", @"\c.txt" }, Singleton.MevcutDosyalar.OrderBy(x => x));
             }
+            // The list frames stop before their end frame: no list.
+            Singleton.PortNameDegistir(Path.Combine(Path.GetTempPath(), "yok-tty"));
+            Assert.False(await YardimciMetotlar.MevcutDosyaListesi());
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using Xunit;
 
@@ -16,6 +17,28 @@ namespace MelveTra._00.Tests
             while (!File.Exists(Path.Combine(d.FullName, "src", "MainWindow.xaml")))
                 d = d.Parent;
             return d.FullName;
+        }
+
+        /// <summary>
+        /// Starts a stand-in of stubs/ and waits until it says it is listening.
+        /// </summary>
+        public static Process Baslat(string betik, string argumanlar)
+        {
+            var surec = Process.Start(new ProcessStartInfo("python3",
+                "\"" + Path.Combine(Kok(), "stubs", betik) + "\" " + argumanlar)
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true
+            });
+            surec.StandardOutput.ReadLine();
+            return surec;
+        }
+
+        public static void Durdur(Process surec)
+        {
+            if (!surec.HasExited)
+                surec.Kill();
+            surec.WaitForExit();
         }
 
         /// <summary>TEMP\sdTemp, emptied.</summary>

@@ -18,21 +18,13 @@ namespace MelveTra._00.Tests
         {
             Klasor = Path.Combine(Path.GetTempPath(), "servis" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Klasor);
-            _surec = Process.Start(new ProcessStartInfo("python3",
-                string.Format("\"{0}\" --host 127.0.0.1 --port {1} --files \"{2}\"",
-                    Path.Combine(Ortak.Kok(), "stubs", "SdService", "sdservice.py"), Port, Klasor))
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true
-            });
-            _surec.StandardOutput.ReadLine();
+            _surec = Ortak.Baslat(Path.Combine("SdService", "sdservice.py"),
+                string.Format("--host 127.0.0.1 --port {0} --files \"{1}\"", Port, Klasor));
         }
 
         public void Dispose()
         {
-            if (!_surec.HasExited)
-                _surec.Kill();
-            _surec.WaitForExit();
+            Ortak.Durdur(_surec);
             Directory.Delete(Klasor, true);
         }
     }

@@ -15,22 +15,14 @@ namespace MelveTra._00.Tests
 
         public SqlSunucu()
         {
-            _surec = Process.Start(new ProcessStartInfo("python3",
-                "\"" + Path.Combine(Ortak.Kok(), "stubs", "sqlserver", "tds.py") + "\" --host 127.0.0.1 --port 1433")
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true
-            });
-            _surec.StandardOutput.ReadLine();
+            _surec = Ortak.Baslat(Path.Combine("sqlserver", "tds.py"), "--host 127.0.0.1 --port 1433");
             Degiskenler.IP_LINK = "127.0.0.1";
         }
 
         public void Dispose()
         {
             SqlConnection.ClearAllPools();
-            if (!_surec.HasExited)
-                _surec.Kill();
-            _surec.WaitForExit();
+            Ortak.Durdur(_surec);
         }
     }
 }

@@ -137,6 +137,7 @@ def main():
     signal.signal(signal.SIGINT, stop)
 
     device = Device(args.card, args.serial, args.log)
+    print("listening", flush=True)
     buffer = b""
     while True:
         try:
