@@ -30,8 +30,6 @@ namespace MelveTra._00
                 return;
             _port.PortName = Singleton.PortName;
             _port.BaudRate = Singleton.BaudRate;
-            _port.ReadTimeout = Singleton.SpTimeout;
-            _port.NewLine = "\r";
             _port.Open();
         }
 
