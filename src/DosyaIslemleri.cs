@@ -25,8 +25,7 @@ namespace MelveTra._00
 
                 stream.Seek(offset, SeekOrigin.Begin);
 
-                // Disposing the reader also closes the stream; if the file is empty, the stream
-                // opened above is left open.
+                // Disposing the reader also closes the stream.
                 using (f)
                 {
                     bytes = f.ReadBytes(uzunluk);
@@ -36,6 +35,7 @@ namespace MelveTra._00
             }
             else
             {
+                stream.Close();
                 throw new ArgumentNullException();
             }
 
@@ -54,9 +54,10 @@ namespace MelveTra._00
             var stream = new FileStream(path, FileMode.Open, FileAccess.Read);
 
             // The length can never be negative, so this only catches an empty file; the stream is
-            // not closed before the throw.
+            // closed before the throw.
             if (stream.Length <= 0)
             {
+                stream.Close();
                 throw new Exception("Dosya Okuma Başarısız." + "\r\n" + " Okunan Dosya Uzunluğu Negatif Değer Taşıyamaz");
             }
 
@@ -117,8 +118,7 @@ namespace MelveTra._00
             }
             catch (Exception)
             {
-                // Returns true even when creation fails, so the caller cannot see the error.
-                return true;
+                return false;
             }
         }
 
@@ -129,14 +129,13 @@ namespace MelveTra._00
 
             try
             {
-                // The LogFiles folder is created, but this overload writes SdLog.log in the
-                // working folder, not inside LogFiles.
+                // Like the array overload, this writes SdLog.log inside LogFiles.
                 if (!Directory.Exists("LogFiles"))
                     Directory.CreateDirectory("LogFiles");
-                if (!File.Exists("SdLog.log"))
-                    File.WriteAllText("SdLog.log", log);
+                if (!File.Exists(@"LogFiles\SdLog.log"))
+                    File.WriteAllText(@"LogFiles\SdLog.log", log);
                 else
-                    File.AppendAllText("SdLog.log", log);
+                    File.AppendAllText(@"LogFiles\SdLog.log", log);
                 return true;
             }
             catch (Exception)

@@ -29,8 +29,9 @@ namespace MelveTra._00
 
 
         /// <summary>
-        /// Wraps a BackgroundWorker in a Task: cancellation, error and result map to the task
-        /// states, and the handler is removed again if the start throws.
+        /// Wraps a BackgroundWorker in a Task: a cancelled worker ends the task like a result (the
+        /// callers read isCancelled after it), an error faults it, and the handler is removed
+        /// again if the start throws.
         /// </summary>
         public static Task<object> RunWorkerTaskAsync(BackgroundWorker backgroundWorker)
         {
@@ -40,7 +41,7 @@ namespace MelveTra._00
             {
                 if (args.Cancelled)
                 {
-                    tcs.TrySetCanceled();
+                    tcs.TrySetResult(null);
                 }
                 else if (args.Error != null)
                 {
@@ -92,11 +93,13 @@ namespace MelveTra._00
         }
 
         /// <summary>
-        /// Fires on success, cancellation and error alike; isCompleted goes true in all three, so
-        /// check isCancelled as well.
+        /// Fires on success, cancellation and error alike; isCompleted goes true in all three, and
+        /// an error counts as cancelled, so check isCancelled as well.
         /// </summary>
         private void client_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
+            if (e.Error != null)
+                _cancelled = true;
             _completed = true;
             // The client is disposed here, so each DownloadFile can run Save only once.
             _client.Dispose();

@@ -356,6 +356,8 @@ namespace MelveTra._00
 							guncellemeBaslat_bt_Click(null, null);
 						}
 					}
+
+					return;
 				}
 
 				#endregion
@@ -600,8 +602,8 @@ namespace MelveTra._00
 			Dispatcher.Invoke(new Action(() =>
 			{
 				log_rtb.AppendText(DateTime.Now.ToLongTimeString() + "\t: " + log + "\r");
+				log_rtb.ScrollToEnd();
 			}));
-			log_rtb.ScrollToEnd();
 		}
 
 		#endregion
@@ -639,7 +641,13 @@ namespace MelveTra._00
 
 				MonitorGoster(FindResource("Downloadedunrar").ToString());
 				Singleton.RarPathDegistir(Environment.GetEnvironmentVariable("TEMP") + "\\sdTemp\\sd.rar");
-				await Task.Factory.StartNew(() => Unrar());
+				if (!await Task.Factory.StartNew(() => Unrar()))
+				{
+					guncellemeBaslat_bt.IsEnabled = true;
+					localGuncellemeBaslat_bt.IsEnabled = true;
+					await YardimciMetotlar.ModulCik();
+					return false;
+				}
 				MonitorGoster(FindResource("UnrarBasarili").ToString());
 			}
 			else
@@ -652,7 +660,13 @@ namespace MelveTra._00
 				{
 					MonitorGoster(FindResource("Unrar").ToString());
 					Singleton.RarPathDegistir(dosyaSec.FileName);
-					await Task.Factory.StartNew(() => Unrar());
+					if (!await Task.Factory.StartNew(() => Unrar()))
+					{
+						guncellemeBaslat_bt.IsEnabled = true;
+						localGuncellemeBaslat_bt.IsEnabled = true;
+						await YardimciMetotlar.ModulCik();
+						return false;
+					}
 					MonitorGoster(FindResource("UnrarBasarili").ToString());
 				}
 				else
@@ -662,6 +676,7 @@ namespace MelveTra._00
 					guncellemeBaslat_bt.IsEnabled = true;
 					localGuncellemeBaslat_bt.IsEnabled = true;
 					await YardimciMetotlar.ModulCik();
+					return false;
 				}
 			}
 
@@ -732,6 +747,7 @@ namespace MelveTra._00
 			Properties.Settings.Default.Save();
 
 			var hataNo = 0;
+			_dosyaSilBasarili = false;
 
 			#endregion
 
@@ -837,6 +853,7 @@ namespace MelveTra._00
 			#region Değişken İlklendirme
 
 			var hataNo = 0;
+			_klasorOlusturBasarili = false;
 
 			#endregion
 
@@ -929,6 +946,7 @@ namespace MelveTra._00
 
 			Properties.Settings.Default.ModDurum = (int)Mod.DosyaOlustur;
 			var hataNo = 0;
+			_dosyaYukleBasarili = false;
 
 			#endregion
 
@@ -1046,7 +1064,7 @@ namespace MelveTra._00
 				Properties.Settings.Default.Save();
 				//Paket Yükleniyor. Yetkili Modunda paket gönderimi
 				hataNo = 0;
-				if (!YardimciMetotlar.SdIslem(Komutlar.PaketYukle2(TestSdPath, 0)))
+				while (!YardimciMetotlar.SdIslem(Komutlar.PaketYukle2(TestSdPath, 0)))
 					if (hataNo++ > 3)
 					{
 						Singleton.UygulamaRestartDegistir(true);
@@ -1103,6 +1121,7 @@ namespace MelveTra._00
 			byte counter = 0;
 			long oldDownloaded = 0;
 			downloaded2 = 0;
+			Singleton.ListCanceledDegistir(false);
 
 			Dispatcher.BeginInvoke(DispatcherPriority.Send, new Action(() =>
 			{
@@ -1330,8 +1349,8 @@ namespace MelveTra._00
 			var sb = (Storyboard)FindResource("PortSecGit");
 			if (!string.IsNullOrEmpty(portName_cb.Text))
 				Singleton.PortNameDegistir(portName_cb.Text);
-			if (!string.IsNullOrEmpty(baudRate_tb.Text))
-				Singleton.BaudRateDegistir(int.Parse(baudRate_tb.Text));
+			if (int.TryParse(baudRate_tb.Text, out var baudRate))
+				Singleton.BaudRateDegistir(baudRate);
 			BeginStoryboard(sb);
 		}
 
@@ -1495,7 +1514,7 @@ namespace MelveTra._00
 							pb2.Value = (indexNo * 100) / dosyaSayisi;
 							pb2_lb.Text = entry.FilePath;
 						}));
-						if (entry.Crc == 0)
+						if (entry.IsDirectory)
 							Directory.CreateDirectory(fullPath + dosyaAdi);
 						else
 							entry.WriteToFile(fullPath + dosyaAdi, ExtractOptions.ExtractFullPath | ExtractOptions.Overwrite);
@@ -1503,11 +1522,13 @@ namespace MelveTra._00
 				}
 				catch (Exception ex)
 				{
-					pb2_lb.Text = ex.Message;
+					Dispatcher.BeginInvoke(DispatcherPriority.Send, new Action(() => pb2_lb.Text = ex.Message));
+					rar.Dispose();
 					return false;
 				}
 			}
 
+			rar.Dispose();
 			return true;
 		}
 

@@ -139,11 +139,11 @@ namespace MelveTra._00
             if (_df.isCancelled)
             {
                 Singleton.ListCanceledDegistir(true);
+                DurumGoster("Process Not Completed. Please Check Your Internet Connection", Colors.Red);
                 return;
             }
             P1.Value = 0;
             DurumGoster("",Colors.White);
-            DurumGoster("Process Not Completed. Please Check Your Internet Connection", Colors.Red);
         }
         private void _bgw_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
@@ -174,7 +174,7 @@ namespace MelveTra._00
                 if (_bgw.CancellationPending || Singleton.ListCanceled)
                 {
                     e.Cancel = true;
-                    continue;
+                    break;
                 }
                 if (_df.DownloadedSize == oldLenght)
                 {
@@ -240,7 +240,7 @@ namespace MelveTra._00
                             P1.Value = (indexNo * 100) / dosyaSayisi;
                         }));
 
-                        if (entry.Crc == 0)
+                        if (entry.IsDirectory)
                         {
                             Directory.CreateDirectory(path + dosyaAdi);
                         }
@@ -262,9 +262,11 @@ namespace MelveTra._00
                             PreviousBt.IsEnabled = true;
                             Wait_br.Visibility = Visibility.Collapsed;
                         }));
+                        pater.Dispose();
                         return;
                     }
                 }
+                pater.Dispose();
 
                 var d = ReloadLogs();
                 if (d)
@@ -389,6 +391,7 @@ namespace MelveTra._00
             DurumGoster(this.FindResource("Downloadedunrar").ToString(), Colors.Red);
             Singleton.RarPathDegistir(Environment.GetEnvironmentVariable("TEMP") + "\\sdTemp\\" +
                                       "sd.rar");
+            await _format;
             var rarTask = Task.Factory.StartNew(Unrar);
             await rarTask;
 
@@ -408,7 +411,7 @@ namespace MelveTra._00
                     {
                         Directory.CreateDirectory(directory);
                     }
-                    File.Copy(origanlFolder, newFolder);
+                    File.Copy(origanlFolder, newFolder, true);
                 }
                 Settings.Default.FormatBackup = false;
                 Settings.Default.FormatTamamlandi = true;
@@ -548,6 +551,7 @@ namespace MelveTra._00
                 return;
             }
             File.Copy(openFileDialog.FileName,Singleton.LocalPath);
+            await _format;
             await Unrar();
         }
         private static bool LocalRarVarmi()
@@ -561,6 +565,7 @@ namespace MelveTra._00
                     var entryCoz = pater.Entries.FirstOrDefault(x => x.FilePath == "version.txt");
                     var dosyaPathi = Singleton.LocalPath.Replace(Path.GetFileName(Singleton.LocalPath), "") + dosyaAdi;
                     entryCoz.WriteToFile(dosyaPathi, ExtractOptions.Overwrite | ExtractOptions.ExtractFullPath);
+                    pater.Dispose();
                     var donus = File.ReadLines(Singleton.LocalPath.Replace(Path.GetFileName(Singleton.LocalPath), "") + "\\" + dosyaAdi).First().Substring(4) == Singleton.Versiyon.VERSIYON1;
                     if(File.Exists(Singleton.LocalPath.Replace(Path.GetFileName(Singleton.LocalPath), "") + "\\" + dosyaAdi))
                         File.Delete(Singleton.LocalPath.Replace(Path.GetFileName(Singleton.LocalPath), "") + "\\" + dosyaAdi);
@@ -570,6 +575,7 @@ namespace MelveTra._00
                 }
                 else
                 {
+                    pater.Dispose();
                     if (File.Exists(Singleton.LocalPath))
                     {
                         LocalRarSil();
@@ -669,7 +675,7 @@ namespace MelveTra._00
                 Settings.Default.FormatSonCihaz = d.SeriNo;
                 Settings.Default.FormatYuklenecek =
                     Environment.GetEnvironmentVariable("TEMP") + "\\" + "sdFormaterTemp\\" + "FormaterBackup" +
-                    d.Tarih.ToString().Replace(':', '_').Replace('.', '_')
+                    d.Tarih.ToString("dd_MM_yyyy HH_mm_ss").Replace(':', '_').Replace('.', '_')
                         .Replace("/", "_") + d.SeriNo;
             }
             Settings.Default.FormatSecim = true;

@@ -233,7 +233,7 @@ namespace MelveTra._00
                     {
                         var data = Singleton.SeriPort.Oku();
 
-                        if (string.IsNullOrEmpty(data) || "Zed-FULL Cevap Vermiyor".IndexOf(data, StringComparison.Ordinal) < 0)
+                        if (!string.IsNullOrEmpty(data) && "Zed-FULL Cevap Vermiyor".IndexOf(data, StringComparison.Ordinal) < 0)
                         {
                             Singleton.SeriNoDegistir(LojikIslemler.SeriNoHesapla(data));
                             return true;
@@ -283,6 +283,7 @@ namespace MelveTra._00
                         {
                             Singleton.SdVersiyonDegistir("0.0.0");
                             retVal.IsSuccess = true;
+                            return;
                         }
                         if (data.Substring(7, 2) != "04")
                         {

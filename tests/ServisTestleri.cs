@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -120,6 +121,28 @@ namespace MelveTra._00.Tests
                 Assert.Equal(df.TotalSize, df.DownloadedSize);
                 Assert.Equal(icerik, File.ReadAllBytes(hedef));
             }
+        }
+
+        [Fact]
+        public async Task DownloadFile_hatali_ya_da_durdurulan_indirme_iptal_sayilir()
+        {
+            using (new Servis())
+            {
+                Singleton.ListCanceledDegistir(false);
+                var df = new DownloadFile("http://127.0.0.1:18083/Service/Files/yok.rar", Path.Combine(Ortak.BosSdTemp(), "sd.rar"));
+                df.Save();
+                for (var i = 0; i < 100 && !df.isCompleted; i++)
+                    Thread.Sleep(100);
+
+                Assert.True(df.isCompleted);
+                Assert.True(df.isCancelled);
+            }
+
+            // The worker stops, as bgw_DoWork does after 30 s without progress: the callers read
+            // isCancelled after the await, so the await must not throw.
+            var bgw = new BackgroundWorker { WorkerSupportsCancellation = true };
+            bgw.DoWork += (sender, e) => e.Cancel = true;
+            await DownloadFile.RunWorkerTaskAsync(bgw);
         }
     }
 }

@@ -27,7 +27,7 @@ namespace UnRar.Common
 
 namespace UnRar.Archive
 {
-    public class RarArchive
+    public class RarArchive : System.IDisposable
     {
         private readonly SharpRar _arsiv;
 
@@ -50,6 +50,12 @@ namespace UnRar.Archive
         {
             return new RarArchive(path, options);
         }
+
+        /// <summary>Releases the archive file.</summary>
+        public void Dispose()
+        {
+            _arsiv.Dispose();
+        }
     }
 
     public class RarArchiveEntry
@@ -63,6 +69,8 @@ namespace UnRar.Archive
 
         /// <summary>The entry's path inside the archive.</summary>
         public string FilePath { get { return _entry.Key; } }
+
+        public bool IsDirectory { get { return _entry.IsDirectory; } }
 
         /// <summary>The entry's CRC32; 0 for a folder.</summary>
         public uint Crc { get { return _entry.IsDirectory ? 0 : (uint)_entry.Crc; } }
