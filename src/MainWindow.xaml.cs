@@ -1390,7 +1390,7 @@ namespace MelveTra._00
 					break;
 				case SdFormatDurum.BaglantiYok:
 					MonitorGoster(FindResource("Formatlanamadi").ToString());
-					MonitorGoster(FindResource("FeriPortAcilamadi").ToString());
+					MonitorGoster(FindResource("SeriPortAcilamadi").ToString());
 					break;
 			}
 
