@@ -1016,7 +1016,7 @@ namespace MelveTra._00
 								}));
 							}
 
-							if (YardimciMetotlar.SdIslem("p0107CD07DB"))
+							if (YardimciMetotlar.SdIslem(Komutlar.DosyaKapat))
 								Singleton.PaketNoDegistir(0);
 							Properties.Settings.Default.DevamDosyaNo++;
 							Properties.Settings.Default.Save();
@@ -1071,7 +1071,7 @@ namespace MelveTra._00
 						return;
 					}
 
-				if (YardimciMetotlar.SdIslem("p0107CD07DB"))
+				if (YardimciMetotlar.SdIslem(Komutlar.DosyaKapat))
 					Singleton.PaketNoDegistir(0);
 			}
 		}

@@ -143,7 +143,7 @@ namespace MelveTra._00
             // The order matters here. This command goes out at the current rate, then the port is
             // closed and reopened at 921600 before the list request. Only the reply is read on the
             // background task.
-            Singleton.SeriPort.Yaz("p010777E160");
+            Singleton.SeriPort.Yaz(Komutlar.CihazModulGir);
             Singleton.SeriPort.ClosePort();
             Singleton.BaudRateDegistir(921600);
             Singleton.SeriPort.Yaz(Komutlar.ListeCek(""));
@@ -208,14 +208,14 @@ namespace MelveTra._00
             {
                 Singleton.BaudRateDegistir(921600);
             }
-            Singleton.SeriPort.Yaz("p010777E05F");
+            Singleton.SeriPort.Yaz(Komutlar.CihazModulCik);
             await Delay(2500);
 
             Singleton.SeriPort.Close();
             Singleton.BaudRateDegistir(115200);
 
             Singleton.SeriPort.Oku();
-            Singleton.SeriPort.Yaz("p010704FC");
+            Singleton.SeriPort.Yaz(Komutlar.Reset);
             Singleton.SeriPort.Oku();
         }
 
@@ -225,7 +225,7 @@ namespace MelveTra._00
             {
                 // If the write fails, nothing is read and false is returned. The 1 second wait
                 // gives the device time to answer before reading.
-                if (!Singleton.SeriPort.Yaz("p01070402")) return false;
+                if (!Singleton.SeriPort.Yaz(Komutlar.SeriNoCek)) return false;
                 await Delay(1000);
                 var okundu = await Task.Factory.StartNew(() =>
                 {
@@ -233,7 +233,7 @@ namespace MelveTra._00
                     {
                         var data = Singleton.SeriPort.Oku();
 
-                        if (!string.IsNullOrEmpty(data) && "Zed-FULL Cevap Vermiyor".IndexOf(data, StringComparison.Ordinal) < 0)
+                        if (!string.IsNullOrEmpty(data) && SeriPort.CevapYok.IndexOf(data, StringComparison.Ordinal) < 0)
                         {
                             Singleton.SeriNoDegistir(LojikIslemler.SeriNoHesapla(data));
                             return true;
@@ -250,7 +250,7 @@ namespace MelveTra._00
 
                 // This command is sent only after a successful serial read, and its reply is read
                 // and discarded.
-                Singleton.SeriPort.Yaz("p01079F");
+                Singleton.SeriPort.Yaz(Komutlar.SpBaglantiKes);
                 await Task.Factory.StartNew(() => 
                     Singleton.SeriPort.Oku());
                 return true;
@@ -269,7 +269,7 @@ namespace MelveTra._00
             {
                 // If the write fails, retVal is returned with its default values and no read is
                 // attempted.
-                if (!Singleton.SeriPort.Yaz("p0107040410"))
+                if (!Singleton.SeriPort.Yaz(Komutlar.VersiyonOku))
                 {
                     return retVal;
                 }
@@ -308,7 +308,7 @@ namespace MelveTra._00
                 // On a hardware error code, the follow-up command is not sent.
                 if (!retVal.IsSuccess) return retVal;
 
-                Singleton.SeriPort.Yaz("p01079F");
+                Singleton.SeriPort.Yaz(Komutlar.SpBaglantiKes);
                 retVal.Message = "Versiyon Bilgisi Başarıyla Alındı";
                 retVal.IsSuccess = true;
 
@@ -631,7 +631,7 @@ namespace MelveTra._00
                 Singleton.SeriPort.Yaz(data);
 
                 var data35 = Singleton.SeriPort.Oku();
-                if (data35.Substring(9, 2) != "Zed-FULL Cevap Vermiyor")
+                if (data35.Substring(9, 2) != SeriPort.CevapYok)
                 {
                     if (data35.Substring(9, 2) == "00") return true;
                     // .Result blocks the calling thread until the handler finishes, including any
@@ -654,7 +654,7 @@ namespace MelveTra._00
                 try
                 {
                     // Formatting can take long, so replies are polled instead of read once.
-                    Singleton.SeriPort.Yaz("p0107CC13E7");
+                    Singleton.SeriPort.Yaz(Komutlar.SdKartFormat);
                     var mesaj = "";
                     Stopwatch s = Stopwatch.StartNew();
 
@@ -669,7 +669,7 @@ namespace MelveTra._00
                             return 2;
                         }
                     }
-                    Singleton.SeriPort.Yaz("p01079F");
+                    Singleton.SeriPort.Yaz(Komutlar.SpBaglantiKes);
                     return mesaj.Substring(9, 2) == "00" ? 0 : 1;
                 }
                 catch (Exception hata)
