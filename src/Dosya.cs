@@ -53,7 +53,7 @@ namespace MelveTra._00
             Yol = yol;
             Ad = ad;
             var fileInfo =
-                new FileInfo(Environment.GetEnvironmentVariable("TEMP") + @"\sdTemp\" + yol + @"\" + ad);
+                new FileInfo(Singleton.TmpYol + @"\" + yol + @"\" + ad);
             DosyaBoyu = fileInfo.Length;
             PaketSayi = (int)(DosyaBoyu % 2048 == 0 ? DosyaBoyu / 2048 : DosyaBoyu / 2048 + 1);
         }

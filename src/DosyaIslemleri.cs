@@ -78,12 +78,12 @@ namespace MelveTra._00
         /// </summary>
         public static bool SdTempVarmi()
         {
-            return Directory.Exists(Environment.GetEnvironmentVariable("TEMP") + @"\sdTemp");
+            return Directory.Exists(Singleton.TmpYol);
         }
 
         public static bool RarIndirilmismi()
         {
-            return File.Exists(Environment.GetEnvironmentVariable("TEMP") + @"\sdTemp\sd.rar");
+            return File.Exists(Singleton.TmpYol + @"\sd.rar");
         }
 
         /// <summary>
@@ -95,7 +95,7 @@ namespace MelveTra._00
             {
                 if (!SdTempVarmi())
                     return true;
-                Directory.Delete(Environment.GetEnvironmentVariable("TEMP") + @"\sdTemp", true);
+                Directory.Delete(Singleton.TmpYol, true);
                 return true;
             }
             catch (Exception)
@@ -111,9 +111,9 @@ namespace MelveTra._00
         {
             try
             {
-                if (Directory.Exists(Environment.GetEnvironmentVariable("TEMP") + @"\sdTemp"))
+                if (Directory.Exists(Singleton.TmpYol))
                     return true;
-                Directory.CreateDirectory(Environment.GetEnvironmentVariable("TEMP") + @"\sdTemp");
+                Directory.CreateDirectory(Singleton.TmpYol);
                 return true;
             }
             catch (Exception)

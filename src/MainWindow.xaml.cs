@@ -640,7 +640,7 @@ namespace MelveTra._00
 				}
 
 				MonitorGoster(FindResource("Downloadedunrar").ToString());
-				Singleton.RarPathDegistir(Environment.GetEnvironmentVariable("TEMP") + "\\sdTemp\\sd.rar");
+				Singleton.RarPathDegistir(Singleton.TmpYol + "\\sd.rar");
 				if (!await Task.Factory.StartNew(() => Unrar()))
 				{
 					guncellemeBaslat_bt.IsEnabled = true;
@@ -1135,14 +1135,14 @@ namespace MelveTra._00
 			try
 			{
 				_df = new DownloadFile(Properties.Settings.Default.Turkey ? Degiskenler.Link : Degiskenler.Link,
-					Environment.GetEnvironmentVariable("TEMP") + "\\sdTemp" + "\\" + @"sd.rar");
+					Singleton.TmpYol + "\\sd.rar");
 			}
 			catch(Exception)
 			{
 				_df = new DownloadFile(Properties.Settings.Default.Turkey
 					? $"http://{Degiskenler.IP_LINK}:8083/Service/Files/sd.rar"
 					: $"http://{Degiskenler.IP_LINK}:8083/Service/Files/sd.rar",
-					Environment.GetEnvironmentVariable("TEMP") + "\\sdTemp" + "\\" + @"sd.rar");
+					Singleton.TmpYol + "\\sd.rar");
 			}
 			//Bu method ile dosyanın indirilmesi saglanir.
 			_df.Save();
@@ -1498,9 +1498,9 @@ namespace MelveTra._00
 					var dosyaAdi = Path.GetFileName(entry.FilePath);
 					if (dosyaAdi != null)
 					{
-						var fullPath = Environment.GetEnvironmentVariable("TEMP") + "\\sdTemp" + "\\" +
+						var fullPath = Singleton.TmpYol + "\\" +
 									   entry.FilePath.Replace(dosyaAdi, "");
-						var anaKlasor = Path.GetFullPath(Environment.GetEnvironmentVariable("TEMP") + "\\sdTemp" + "\\");
+						var anaKlasor = Path.GetFullPath(Singleton.TmpYol + "\\");
 						if (!Path.GetFullPath(fullPath).StartsWith(anaKlasor, StringComparison.OrdinalIgnoreCase) ||
 							!Path.GetFullPath(fullPath + dosyaAdi).StartsWith(anaKlasor, StringComparison.OrdinalIgnoreCase))
 							continue;

@@ -389,8 +389,7 @@ namespace MelveTra._00
             if (_df.isCancelled)
                 return;
             DurumGoster(this.FindResource("Downloadedunrar").ToString(), Colors.Red);
-            Singleton.RarPathDegistir(Environment.GetEnvironmentVariable("TEMP") + "\\sdTemp\\" +
-                                      "sd.rar");
+            Singleton.RarPathDegistir(Singleton.TmpYol + "\\sd.rar");
             await _format;
             var rarTask = Task.Factory.StartNew(Unrar);
             await rarTask;

@@ -52,8 +52,8 @@ namespace MelveTra._00
                     // Paths are made relative by removing the TEMP\sdTemp prefix, so
                     // "...\sdTemp\a\b.txt" becomes "\a\b.txt". This is the form compared with the
                     // card's file list.
-                    Singleton.StrListeGuncelle(ListeTip.TumDosyalar, Directory.GetFiles((Environment.GetEnvironmentVariable("TEMP") + "\\sdTemp"), "*.*",
-                            SearchOption.AllDirectories).Select(dosya => dosya.Replace(Environment.GetEnvironmentVariable("TEMP") + "\\sdTemp", ""))
+                    Singleton.StrListeGuncelle(ListeTip.TumDosyalar, Directory.GetFiles(Singleton.TmpYol, "*.*",
+                            SearchOption.AllDirectories).Select(dosya => dosya.Replace(Singleton.TmpYol, ""))
                                 .ToList());
                     return true;
                 }
@@ -73,7 +73,7 @@ namespace MelveTra._00
                 {
                     // Unlike the file list, folders keep their full local paths.
                     Singleton.StrListeGuncelle(ListeTip.TumKlasorler,
-                        Directory.GetDirectories((Environment.GetEnvironmentVariable("TEMP") + "\\sdTemp"), "*.*",
+                        Directory.GetDirectories(Singleton.TmpYol, "*.*",
                                 SearchOption.AllDirectories)
                             .Select(klasor => klasor)
                             .ToList());
