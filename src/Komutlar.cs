@@ -81,18 +81,6 @@ namespace MelveTra._00
             return com.ToString();
         }
 
-        public static string PaketYukle2(string path, int paket)
-        {
-            // Same frame as PaketYukle, but the path is joined to the sdTemp folder directly, so
-            // it must begin with a backslash.
-            var bytes = DosyaIslemleri.ByteOku(Environment.GetEnvironmentVariable("TEMP") + @"\sdTemp" + path, paket * 2048, 2048);
-            var com = new StringBuilder();
-            com.Append("p0107CDFE").Append(paket.ToString("X4")).Append(bytes.Length.ToString("X4"))
-                .Append(LojikIslemler.ByteArray2HexString(bytes));
-            com.Append(LojikIslemler.ChecksumHazirla(com.ToString().Substring(1)));
-            return com.ToString();
-        }
-
         /// <summary>
         /// Cihazın versiyonunu okur.
         /// </summary>

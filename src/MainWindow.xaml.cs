@@ -1045,7 +1045,7 @@ namespace MelveTra._00
 		{
 			var hataNo = 0;
 
-			var TestSdPath = @"\version.txt";
+			var versiyonTxtYolu = @"\version.txt";
 
 			Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
 			{
@@ -1058,13 +1058,13 @@ namespace MelveTra._00
 			Properties.Settings.Default.Save();
 			//Dosya Oluşturuluyor. Yönetici Modundaki dosya oluşturma.
 			if (YardimciMetotlar.SdIslem(
-				Komutlar.DosyaOlustur(TestSdPath)))
+				Komutlar.DosyaOlustur(versiyonTxtYolu)))
 			{
 				Properties.Settings.Default.ModDurum = (int)Mod.PaketYukle;
 				Properties.Settings.Default.Save();
 				//Paket Yükleniyor. Yetkili Modunda paket gönderimi
 				hataNo = 0;
-				while (!YardimciMetotlar.SdIslem(Komutlar.PaketYukle2(TestSdPath, 0)))
+				while (!YardimciMetotlar.SdIslem(Komutlar.PaketYukle(versiyonTxtYolu, 0)))
 					if (hataNo++ > 3)
 					{
 						Singleton.UygulamaRestartDegistir(true);
