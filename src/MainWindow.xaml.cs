@@ -379,7 +379,7 @@ namespace MelveTra._00
 
 				//cihaza eski bir bin dosyası gönderildiğinde eski dosyalarda belirli bir örüntü varsa onları silsin istedik
 
-				var dosyalariSil = YardimciMetotlar.OverWrideFiles().Result;
+				var dosyalariSil = YardimciMetotlar.OverwriteFiles().Result;
 				if (dosyalariSil != null &&
 					dosyalariSil.Except(Singleton.MevcutDosyalar).Any())
 					mod = Mod.DosyaSil;

@@ -75,7 +75,6 @@ namespace MelveTra._00
                     Singleton.StrListeGuncelle(ListeTip.TumKlasorler,
                         Directory.GetDirectories(Singleton.TmpYol, "*.*",
                                 SearchOption.AllDirectories)
-                            .Select(klasor => klasor)
                             .ToList());
                     return true;
                 }
@@ -87,7 +86,7 @@ namespace MelveTra._00
             });
         }
 
-        public static Task<List<string>> OverWrideFiles()
+        public static Task<List<string>> OverwriteFiles()
         {
             return Task<List<string>>.Factory.StartNew(() =>
             {
@@ -97,7 +96,7 @@ namespace MelveTra._00
                     // "0.0.0" means no card version was read, and then null is returned without
                     // calling the service. Null is also returned on any failure, so callers must
                     // check for it.
-                    return Singleton.SdVersiyon == "0.0.0" ? null : sc.OverwriteFiles(Singleton.SdVersiyon).Select(x => x).ToList();
+                    return Singleton.SdVersiyon == "0.0.0" ? null : sc.OverwriteFiles(Singleton.SdVersiyon).ToList();
                 }
                 catch (Exception hata)
                 {
@@ -120,13 +119,13 @@ namespace MelveTra._00
                 {
                     // With no card version, the serial number is passed to the same service call
                     // in its place.
-                    var overWriteFAayList = Singleton.SdVersiyon == "0.0.0" ? sc.OverwriteFiles(Singleton.SeriNo) : sc.OverwriteFiles(Singleton.SdVersiyon);
+                    var overwriteList = Singleton.SdVersiyon == "0.0.0" ? sc.OverwriteFiles(Singleton.SeriNo) : sc.OverwriteFiles(Singleton.SdVersiyon);
                     var files = Singleton.MevcutDosyalar;
-                    var filesUpsaked = files.Intersect(overWriteFAayList).ToList();
+                    var filesToOverwrite = files.Intersect(overwriteList).ToList();
                     // Result is the files on the card that the download no longer contains, plus
                     // the card files the service marks for overwrite. For example, card {a,b,c},
                     // download {b,c}, overwrite {c} gives {a,c}.
-                    var result = files.Except(Singleton.TumDosyalar).Union(filesUpsaked).ToList();
+                    var result = files.Except(Singleton.TumDosyalar).Union(filesToOverwrite).ToList();
                     Singleton.StrListeGuncelle(ListeTip.SilinecekDosyalar, result);
                     return true;
                 }
@@ -300,7 +299,7 @@ namespace MelveTra._00
                             // Characters 9 to 30 hold 22 hex digits, which is 11 bytes of text.
                             // The "ver" prefix is removed and padding NULs and spaces are trimmed
                             // from both ends.
-                            data = LojikIslemler.Hex2Ascii(data.Substring(9, 22)).Replace("ver", "").Trim(new[] { '\0', (char)32 });
+                            data = LojikIslemler.Hex2Ascii(data.Substring(9, 22)).Replace("ver", "").Trim(new[] { '\0', ' ' });
                             Singleton.SdVersiyonDegistir(data);
                         }
                     }
@@ -413,7 +412,7 @@ namespace MelveTra._00
         /// <summary>
         /// True means no exception was thrown. The boolean returned by the service is not examined.
         /// </summary>
-        public bool CihazVersiyonEkle_()
+        public bool CihazVersiyonEkle()
         {
             try
             {
@@ -530,7 +529,7 @@ namespace MelveTra._00
                             // converts the hex middle to text, which is passed to
                             // Komutlar.DosyaSil. The command string must therefore be at least 13
                             // characters long.
-                            Singleton.SeriPort.Yaz(Komutlar.DosyaSil(LojikIslemler.Hex2Ascii(data.Substring(9, data.Length - 13).ToString())));
+                            Singleton.SeriPort.Yaz(Komutlar.DosyaSil(LojikIslemler.Hex2Ascii(data.Substring(9, data.Length - 13))));
                             var cevap = Singleton.SeriPort.Oku().Substring(9, 2);
                             // After the delete, the original command is sent again. True is
                             // returned only when that second try answers "00". Any other outcome
@@ -630,13 +629,13 @@ namespace MelveTra._00
             {
                 Singleton.SeriPort.Yaz(data);
 
-                var data35 = Singleton.SeriPort.Oku();
-                if (data35.Substring(9, 2) != SeriPort.CevapYok)
+                var cevap = Singleton.SeriPort.Oku();
+                if (cevap.Substring(9, 2) != SeriPort.CevapYok)
                 {
-                    if (data35.Substring(9, 2) == "00") return true;
+                    if (cevap.Substring(9, 2) == "00") return true;
                     // .Result blocks the calling thread until the handler finishes, including any
                     // module exit wait.
-                    return HataKoduGeldi(data35.Substring(9, 2), data).Result;
+                    return HataKoduGeldi(cevap.Substring(9, 2), data).Result;
                 }
                 return false;
 
@@ -699,8 +698,8 @@ namespace MelveTra._00
         public static void ErrorLogOlustur(string error)
         {
             // Each entry is the local time, a tab, and the message, saved as one line.
-            var dosyaYolu = new StringBuilder().Append(DateTime.Now + "\t: ").Append(error).ToString();
-            DosyaIslemleri.LogKaydet(new[] { dosyaYolu });
+            var satir = new StringBuilder().Append(DateTime.Now + "\t: ").Append(error).ToString();
+            DosyaIslemleri.LogKaydet(new[] { satir });
         }
 
         public static bool SoftwareVersiyonKontrol()

@@ -89,7 +89,7 @@ namespace MelveTra._00.Tests
                 Assert.Equal(new[] { @"\a.txt", @"\c.txt" }, Singleton.SilinecekDosyalar.OrderBy(x => x));
 
                 Singleton.SdVersiyonDegistir("0.0.0");
-                Assert.Null(await YardimciMetotlar.OverWrideFiles());
+                Assert.Null(await YardimciMetotlar.OverwriteFiles());
             }
         }
 
