@@ -27,7 +27,7 @@ namespace MelveTra._00
 	/// </summary>
 	public sealed partial class MainWindow
 	{
-		#region Proerties
+		#region Properties
 
 		[DllImport("kernel32.dll")]
 		private static extern uint SetThreadExecutionState(uint esFlags);
@@ -47,10 +47,7 @@ namespace MelveTra._00
 		private bool _dosyaSilBasarili;
 		private bool _klasorOlusturBasarili;
 		private bool _dosyaYukleBasarili;
-		private long downloaded2;
-		private string versiyon_txt_yuklendi_mi = "";
-		private string host_sorunu_mu = "";
-		private string saysay = "";
+		private string _adim = "";
 		#endregion
 
 		#region Window
@@ -122,9 +119,6 @@ namespace MelveTra._00
 				_bgw.DoWork += bgw_DoWork;
 				_bgw.ProgressChanged += bgw_ProgressChanged;
 				_bgw.RunWorkerCompleted += bgw_RunWorkerCompleted;
-
-				_bgw.WorkerSupportsCancellation = true;
-				_bgw.WorkerReportsProgress = true;
 
 				#endregion
 			}
@@ -249,7 +243,7 @@ namespace MelveTra._00
 				MonitorGoster(FindResource("SdMevcutVersiyonOku").ToString());
 				try
 				{
-					var bb = await _ym.SdVersiyonOku();
+					var sonuc = await _ym.SdVersiyonOku();
 					if (Degiskenler.hata_geldi == "1")
 					{
 						if (Properties.Settings.Default.Dil == "tr-TR")
@@ -261,7 +255,7 @@ namespace MelveTra._00
 						Close();
 						return;
 					}
-					if (!bb.IsSuccess)
+					if (!sonuc.IsSuccess)
 					{
 						if (Properties.Settings.Default.Dil == "tr-TR")
 							MessageBox.Show(
@@ -288,7 +282,6 @@ namespace MelveTra._00
 				#region Basla Methodunun Çagırılması
 
 				MonitorGoster(FindResource("InternetKontrol").ToString());
-				host_sorunu_mu = "";
 				if (!InternetServerKontrol(Properties.Settings.Default.Similator))
 				{
 					MonitorGoster(FindResource("InternetKontrolEt").ToString());
@@ -1120,7 +1113,6 @@ namespace MelveTra._00
 		{
 			byte counter = 0;
 			long oldDownloaded = 0;
-			downloaded2 = 0;
 			Singleton.ListCanceledDegistir(false);
 
 			Dispatcher.BeginInvoke(DispatcherPriority.Send, new Action(() =>
@@ -1210,7 +1202,7 @@ namespace MelveTra._00
 
 		private void MainWindow_OnPreviewTextInput(object sender, TextCompositionEventArgs e)
 		{
-			AreAllValidNumericChars(e.Text);
+			AnahtarKelimeKontrol(e.Text);
 		}
 
 		#region Uygulama Kapatıldığı zaman yapycakları belirleyen Methodlar
@@ -1241,7 +1233,7 @@ namespace MelveTra._00
 
 		#region Backspace ek özellikler
 
-		private async void AreAllValidNumericChars(string str)
+		private async void AnahtarKelimeKontrol(string str)
 		{
 			_keyPress.Append(str);
 			if (_keyPress.ToString().ToUpper().IndexOf("SFM", StringComparison.Ordinal) > -1)
@@ -1421,59 +1413,59 @@ namespace MelveTra._00
 				#region Sayfanin acilisinda yapilan islemler
 
 				guncellemeBaslat_bt.IsEnabled = false;
-				saysay = "0";
+				_adim = "0";
 				versiyon_lb.Text = Title;
 
-				saysay = "1";
+				_adim = "1";
 				Temizle(TemizleDerinlik.ListeTemizle | TemizleDerinlik.BaslangicTemizle |
 						TemizleDerinlik.DosyaBilgiTemizle);
 
-				saysay = "2";
+				_adim = "2";
 				Properties.Settings.Default.Manuel = false;
 				Properties.Settings.Default.Save();
 				guncellemeBaslat_bt.IsEnabled = true;
 
 				#endregion
 
-				if (!Properties.Settings.Default.Manuel) { saysay = "3"; return; }
+				if (!Properties.Settings.Default.Manuel) { _adim = "3"; return; }
 
-				saysay = "4";
+				_adim = "4";
 				if (!InternetServerKontrol(Properties.Settings.Default.Similator))
 				{
-					saysay = "5";
+					_adim = "5";
 					MonitorGoster(FindResource("InternetKontrolEt").ToString());
-					saysay = "6";
+					_adim = "6";
 					guncellemeBaslat_bt.IsEnabled = true;
-					saysay = "7";
+					_adim = "7";
 					localGuncellemeBaslat_bt.IsEnabled = true;
-					saysay = "8";
+					_adim = "8";
 					return;
 				}
 
-				saysay = "9";
+				_adim = "9";
 				Singleton.VersiyonDegistir(_ym.GetServer());
-				saysay = "10";
+				_adim = "10";
 				var storyboard = (Storyboard)FindResource("internetUyari1Gel");
-				saysay = "11";
+				_adim = "11";
 				uyari1tb.Text = FindResource("UpdateLocalUyari") + "\r\n" + FindResource("UpdateLocalUyari1");
-				saysay = "12";
+				_adim = "12";
 				BeginStoryboard(storyboard);
-				saysay = "13";
+				_adim = "13";
 				Properties.Settings.Default.Manuel = false;
-				saysay = "14";
+				_adim = "14";
 				Properties.Settings.Default.Save();
-				saysay = "15";
+				_adim = "15";
 			}
 			catch (Exception ex)
 			{
 				if (Properties.Settings.Default.Dil == "tr-TR")
 					MessageBox.Show(
 						@"SD kartınız ile ilgili sorun olduğundan, lütfen sistemimizde yer alan 'Kart Okuyucu İle Güncelleme' uygulamamızı deneyerek güncellemenizi yapınız. Eğer ki SD kartınız cihazınızın içinde ise distributörünüz ile iletişime geçiniz.-005." +
-						ex.Message + "-" + saysay);
+						ex.Message + "-" + _adim);
 				else
 					MessageBox.Show(
 						@"SD card communication problem! Please try to make SD card update from 'Update with Card Reader' section. If your SD card is not removable please contact with your distributor.-005." +
-						ex.Message + "-" + saysay);
+						ex.Message + "-" + _adim);
 				Close();
 			}
 		}
