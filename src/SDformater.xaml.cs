@@ -45,7 +45,7 @@ namespace MelveTra._00
         //CTS
         readonly CancellationTokenSource _ts = new CancellationTokenSource();
         //Değişkenler
-        private DriveInfo _o;
+        private DriveInfo _surucu;
         private BackgroundWorker _bgw;
         private DownloadFile _df;
         private Task _format;
@@ -156,7 +156,7 @@ namespace MelveTra._00
         private void _bgw_DoWork(object sender, DoWorkEventArgs e)
         {
             var time = 0;
-            long oldLenght = 0;
+            long oldLength = 0;
             Singleton.LocalPathDegistir(Environment.GetEnvironmentVariable("TEMP") + "\\sdFormaterTemp\\" +
                                         "FormatSd.rar");
 
@@ -176,7 +176,7 @@ namespace MelveTra._00
                     e.Cancel = true;
                     break;
                 }
-                if (_df.DownloadedSize == oldLenght)
+                if (_df.DownloadedSize == oldLength)
                 {
                     if (time != 30)
                     {
@@ -196,7 +196,7 @@ namespace MelveTra._00
                     _bgw.ReportProgress(_df.ProgressPercentage,
                         FindResource("Indirilen") + " " + _df.DownloadedSize + " / " + 
                         _df.TotalSize);
-                    oldLenght = _df.DownloadedSize;
+                    oldLength = _df.DownloadedSize;
                 }
 
                 Thread.Sleep(1 * 1000);
@@ -210,22 +210,22 @@ namespace MelveTra._00
             return Task.Factory.StartNew(() =>
             {
                 DurumGoster("Unrar Downloaded Archive Files", Colors.White);
-                var pater = RarArchive.Open(Singleton.LocalPath, RarOptions.GiveDirectoryEntries);
+                var rar = RarArchive.Open(Singleton.LocalPath, RarOptions.GiveDirectoryEntries);
 
-                var dosyaSayisi = pater.Entries.Count;
+                var dosyaSayisi = rar.Entries.Count;
                 var indexNo = 0;
                 
-                foreach (var entry in pater.Entries)
+                foreach (var entry in rar.Entries)
                 {
-                    var l = indexNo++;
+                    indexNo++;
 
                     try
                     {
                         var dosyaAdi = Path.GetFileName(entry.FilePath);
                         var textToLeft = entry.FilePath.Replace(dosyaAdi, "");
 
-                        var path = _o.Name + textToLeft;
-                        if (!KlasorIcinde(_o.Name, path + dosyaAdi))
+                        var path = _surucu.Name + textToLeft;
+                        if (!KlasorIcinde(_surucu.Name, path + dosyaAdi))
                         {
                             continue;
                         }
@@ -262,14 +262,13 @@ namespace MelveTra._00
                             PreviousBt.IsEnabled = true;
                             Wait_br.Visibility = Visibility.Collapsed;
                         }));
-                        pater.Dispose();
+                        rar.Dispose();
                         return;
                     }
                 }
-                pater.Dispose();
+                rar.Dispose();
 
-                var d = ReloadLogs();
-                if (d)
+                if (ReloadLogs())
                 {
                     MessageBox.Show("İşlem Başarılı", "MELSAREL", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 }
@@ -301,14 +300,14 @@ namespace MelveTra._00
         }
         private void SelectDriveCb_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            _o = (DriveInfo)SelectDriveCb.SelectedItem;
+            _surucu = (DriveInfo)SelectDriveCb.SelectedItem;
 
             try
             {
-                VolumeValLbl.Text = string.IsNullOrEmpty(_o.VolumeLabel) ? "No Name" : _o.VolumeLabel;
-                DriveFormatValLbl.Text = _o.DriveFormat;
-                TotalSizeValLbl.Text = _o.TotalSize.ToString();
-                DriveTypeValLbl.Text = DriveTypeFind(_o.DriveType);
+                VolumeValLbl.Text = string.IsNullOrEmpty(_surucu.VolumeLabel) ? "No Name" : _surucu.VolumeLabel;
+                DriveFormatValLbl.Text = _surucu.DriveFormat;
+                TotalSizeValLbl.Text = _surucu.TotalSize.ToString();
+                DriveTypeValLbl.Text = DriveTypeFind(_surucu.DriveType);
             }
             catch (Exception)
             {
@@ -351,7 +350,7 @@ namespace MelveTra._00
                 SelectDriveCb.IsEnabled = false;
                 PreviousBt.IsEnabled = false;
             });
-            if (_o == null)
+            if (_surucu == null)
             {
                 DurumGoster("Select Drive First", Colors.Red);
                 Wait_br.Visibility = Visibility.Collapsed;
@@ -384,15 +383,13 @@ namespace MelveTra._00
                 Unrar();
                 return;
             }
-            var goreving = DownloadFile.RunWorkerTaskAsync(_bgw);
-            await goreving;
+            await DownloadFile.RunWorkerTaskAsync(_bgw);
             if (_df.isCancelled)
                 return;
             DurumGoster(this.FindResource("Downloadedunrar").ToString(), Colors.Red);
             Singleton.RarPathDegistir(Singleton.TmpYol + "\\sd.rar");
             await _format;
-            var rarTask = Task.Factory.StartNew(Unrar);
-            await rarTask;
+            await Task.Factory.StartNew(Unrar);
 
             DurumGoster(FindResource("UnrarBasarili").ToString(), Colors.Red);
         }
@@ -401,16 +398,16 @@ namespace MelveTra._00
             try
             {
                 DurumGoster("Backing up log files", Colors.White);
-                foreach (var origanlFolder in Directory.GetFiles(Settings.Default.FormatYuklenecek, "*",
+                foreach (var orijinalDosya in Directory.GetFiles(Settings.Default.FormatYuklenecek, "*",
                     SearchOption.AllDirectories))
                 {
-                    var newFolder = origanlFolder.Replace(Settings.Default.FormatYuklenecek, _o.Name);
-                    var directory = newFolder.Substring(0, newFolder.LastIndexOf("\\") + 1);
+                    var yeniDosya = orijinalDosya.Replace(Settings.Default.FormatYuklenecek, _surucu.Name);
+                    var directory = yeniDosya.Substring(0, yeniDosya.LastIndexOf("\\") + 1);
                     if (!Directory.Exists(directory))
                     {
                         Directory.CreateDirectory(directory);
                     }
-                    File.Copy(origanlFolder, newFolder, true);
+                    File.Copy(orijinalDosya, yeniDosya, true);
                 }
                 Settings.Default.FormatBackup = false;
                 Settings.Default.FormatTamamlandi = true;
@@ -435,7 +432,7 @@ namespace MelveTra._00
             var ct = _ts.Token;
             return Task.Factory.StartNew(() =>
             {
-                if (_o == null)
+                if (_surucu == null)
                 {
                     DurumGoster("Select driver first", Colors.Red);
                     return;
@@ -449,22 +446,22 @@ namespace MelveTra._00
                 };
 
                 var backUpFiles = new List<string>();
-                foreach (var pah in paths)
+                foreach (var klasorAdi in paths)
                 {
                     var directories = new List<string>();
                     try
                     {
-                        directories.AddRange(Directory.GetDirectories(_o.Name, pah, SearchOption.AllDirectories));
+                        directories.AddRange(Directory.GetDirectories(_surucu.Name, klasorAdi, SearchOption.AllDirectories));
                     }
                     catch (Exception)
                     {
                         continue;
                     }
-                    foreach (var file in directories)
+                    foreach (var klasor in directories)
                     {
                         try
                         {
-                            backUpFiles.AddRange(Directory.GetFiles(file, "*", SearchOption.TopDirectoryOnly));
+                            backUpFiles.AddRange(Directory.GetFiles(klasor, "*", SearchOption.TopDirectoryOnly));
                         }
                         catch (Exception)
                         {
@@ -481,9 +478,9 @@ namespace MelveTra._00
                 foreach (string backUpFile in backUpFiles.Distinct())
                 {
 
-                    var backUpFile2 = backUpFile.Replace(_o.Name,tempPath + "\\");
-                    Directory.CreateDirectory(backUpFile2.Substring(0, backUpFile2.LastIndexOf("\\", StringComparison.Ordinal)));
-                    File.Copy(backUpFile, backUpFile2, true);
+                    var hedefDosya = backUpFile.Replace(_surucu.Name,tempPath + "\\");
+                    Directory.CreateDirectory(hedefDosya.Substring(0, hedefDosya.LastIndexOf("\\", StringComparison.Ordinal)));
+                    File.Copy(backUpFile, hedefDosya, true);
                 }
                 
                 if (File.Exists( tempPath + "\\Anakart\\LOG_dosyalari\\info.log"))
@@ -518,7 +515,7 @@ namespace MelveTra._00
                 var format = System.Diagnostics.Process.Start(new ProcessStartInfo()
                 {
                     FileName = "format.com",
-                    Arguments = "/fs:FAT32 /v:Zed-FULL /a:32K /q " + _o.Name.Remove(2),
+                    Arguments = "/fs:FAT32 /v:Zed-FULL /a:32K /q " + _surucu.Name.Remove(2),
                     UseShellExecute = false,
                     CreateNoWindow = true,
                     RedirectStandardOutput = true,
@@ -557,14 +554,14 @@ namespace MelveTra._00
         {
             try
             {
-                var pater = RarArchive.Open(Singleton.LocalPath);
-                var dosyaAdi = Path.GetFileName("version.txt");
-                if (pater.Entries.Any(x => x.FilePath == "version.txt"))
+                var rar = RarArchive.Open(Singleton.LocalPath);
+                var dosyaAdi = "version.txt";
+                if (rar.Entries.Any(x => x.FilePath == "version.txt"))
                 {
-                    var entryCoz = pater.Entries.FirstOrDefault(x => x.FilePath == "version.txt");
+                    var entryCoz = rar.Entries.FirstOrDefault(x => x.FilePath == "version.txt");
                     var dosyaPathi = Singleton.LocalPath.Replace(Path.GetFileName(Singleton.LocalPath), "") + dosyaAdi;
                     entryCoz.WriteToFile(dosyaPathi, ExtractOptions.Overwrite | ExtractOptions.ExtractFullPath);
-                    pater.Dispose();
+                    rar.Dispose();
                     var donus = File.ReadLines(Singleton.LocalPath.Replace(Path.GetFileName(Singleton.LocalPath), "") + "\\" + dosyaAdi).First().Substring(4) == Singleton.Versiyon.VERSIYON1;
                     if(File.Exists(Singleton.LocalPath.Replace(Path.GetFileName(Singleton.LocalPath), "") + "\\" + dosyaAdi))
                         File.Delete(Singleton.LocalPath.Replace(Path.GetFileName(Singleton.LocalPath), "") + "\\" + dosyaAdi);
@@ -574,7 +571,7 @@ namespace MelveTra._00
                 }
                 else
                 {
-                    pater.Dispose();
+                    rar.Dispose();
                     if (File.Exists(Singleton.LocalPath))
                     {
                         LocalRarSil();
@@ -584,8 +581,8 @@ namespace MelveTra._00
             }
             catch (Exception)
             {
-                if (File.Exists(Singleton.LocalPath.Replace(Path.GetFileName(Singleton.LocalPath), "") + "\\" + Path.GetFileName("version.txt")))
-                    File.Delete(Singleton.LocalPath.Replace(Path.GetFileName(Singleton.LocalPath), "") + "\\" + Path.GetFileName("version.txt"));
+                if (File.Exists(Singleton.LocalPath.Replace(Path.GetFileName(Singleton.LocalPath), "") + "\\version.txt"))
+                    File.Delete(Singleton.LocalPath.Replace(Path.GetFileName(Singleton.LocalPath), "") + "\\version.txt");
                 return false;
             }
         }
@@ -604,8 +601,7 @@ namespace MelveTra._00
         {
             _ts.Cancel();
             _ts.Dispose();
-            var o = new MainWindow();
-            o.Show();
+            new MainWindow().Show();
         }
         private void Minimize_bt_Click(object sender, RoutedEventArgs e)
         {
@@ -626,8 +622,8 @@ namespace MelveTra._00
             BeginStoryboard(eskisi);
             try
             {
-                var tempPatch = Environment.GetEnvironmentVariable("TEMP") + "\\" + "sdFormaterTemp\\";
-                var folders = Directory.GetDirectories(tempPatch, "*", SearchOption.TopDirectoryOnly);
+                var tempPath = Environment.GetEnvironmentVariable("TEMP") + "\\" + "sdFormaterTemp\\";
+                var folders = Directory.GetDirectories(tempPath, "*", SearchOption.TopDirectoryOnly);
 
                 var aktif = new List<BackListModel>();
                 foreach (var folder in folders)
@@ -674,8 +670,7 @@ namespace MelveTra._00
                 Settings.Default.FormatSonCihaz = d.SeriNo;
                 Settings.Default.FormatYuklenecek =
                     Environment.GetEnvironmentVariable("TEMP") + "\\" + "sdFormaterTemp\\" + "FormaterBackup" +
-                    d.Tarih.ToString("dd_MM_yyyy HH_mm_ss").Replace(':', '_').Replace('.', '_')
-                        .Replace("/", "_") + d.SeriNo;
+                    d.Tarih.ToString("dd_MM_yyyy HH_mm_ss") + d.SeriNo;
             }
             Settings.Default.FormatSecim = true;
             Settings.Default.Save();
