@@ -40,14 +40,7 @@ namespace MelveTra._00
                 // Any non-null reply counts as reachable; exceptions are logged and treated as
                 // offline.
                 var reply = _ssc.ServerKontrol();
-                var q = reply != null;
-                if (q)
-                    return true;
-                else
-                {
-                    return false;
-                }
-
+                return reply != null;
             }
             catch (Exception exp)
             {
