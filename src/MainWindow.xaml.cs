@@ -63,13 +63,13 @@ namespace MelveTra._00
 			{
 				if (App._args != null)
 				{
-					var portName = App._args[0].Split(',');
-					Properties.Settings.Default.PortName = portName[0];
-					Properties.Settings.Default.Dil = portName[1];
-					if (portName.Length > 2)
-						Properties.Settings.Default.Similator = portName[2] == "true";
-					if (portName.Length > 3)
-						Properties.Settings.Default.Turkey = portName[3] == "true";
+					var argumanlar = App._args[0].Split(',');
+					Properties.Settings.Default.PortName = argumanlar[0];
+					Properties.Settings.Default.Dil = argumanlar[1];
+					if (argumanlar.Length > 2)
+						Properties.Settings.Default.Similator = argumanlar[2] == "true";
+					if (argumanlar.Length > 3)
+						Properties.Settings.Default.Turkey = argumanlar[3] == "true";
 					Properties.Settings.Default.Save();
 				}
 				else
